@@ -37,7 +37,7 @@ namespace CalleFen.Tools.ConstGenerator
 					{
 						// Each marked line is printed together with the line after it, which gets
 						// a " - " prefix and is skipped by the loop.
-						if(codeLines[lineIndex].IndexOf("***ERROR***") > -1)
+						if(codeLines[lineIndex].IndexOf("***INTERNAL ERROR***") > -1)
 						{
 							Console.WriteLine(codeLines[lineIndex]);
 							lineIndex++;
