@@ -26,6 +26,7 @@ namespace CalleFen.Tools.ConstGenerator
             _namespace = @namespace.Trim();
             _reservedFields = new HashSet<string>();
             _reservedFields.Add("ID");
+            _reservedFields.Add("Alias");
         }
 
         #endregion

@@ -18,7 +18,7 @@ namespace CalleFen.Tools.ConstGenerator
 					return;
 				}
 				string input = commandLine.input;
-				string xml = new StreamReader(input).ReadToEnd();
+				string xml = File.ReadAllText(input);
 				ConstGenerator generator = new ConstGenerator(commandLine.language, commandLine.@namespace);
 
 				bool parseErr = false;
