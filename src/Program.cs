@@ -17,8 +17,7 @@ namespace CalleFen.Tools.ConstGenerator
 					Environment.ExitCode = 1;
 					return;
 				}
-				string input = commandLine.input;
-				string xml = File.ReadAllText(input);
+				string xml = File.ReadAllText(commandLine.input);
 				ConstGenerator generator = new ConstGenerator(commandLine.language, commandLine.@namespace);
 
 				bool parseErr = false;
