@@ -196,17 +196,17 @@ namespace CalleFen.Tools.ConstGenerator
                 }
 
                 int counter = 1;
-                string unique_alias = string.Empty;
+                string uniqueAlias = string.Empty;
                 while (true)
                 {
-                    unique_alias = string.Format("{0}{1}", alias, counter++.ToString());
-                    if (! usedNames.Contains(unique_alias))
+                    uniqueAlias = string.Format("{0}{1}", alias, counter++);
+                    if (! usedNames.Contains(uniqueAlias))
                     {
                         break;
                     }
                 }
 
-                return unique_alias;
+                return uniqueAlias;
             }
 
             return alias;
